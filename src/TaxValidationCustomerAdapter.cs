@@ -130,8 +130,7 @@ namespace Erp.Adapters {
 
         protected override string serviceNamespace
         {
-            // The service URI path with slashes turned into colons, for example a/b/c becomes a:c
-            // form as a:b:c.
+            // The service URI path with slashes turned into colons, for example a/b/c becomes a:b:c.
             get { return Epicor.ServiceModel.Channels.ImplBase<Erp.Contracts.CustomerSvcContract>.UriPath.Replace('/', ':'); }
         }
 
