@@ -192,7 +192,7 @@ namespace Erp.Adapters {
       }
     }
 
-    /// <summary>Gets the current DataSet for for either Main or Search mode. This is used for processing Method Directives.</summary>
+    /// <summary>Gets the current DataSet for either Main or Search mode. This is used for processing Method Directives.</summary>
     /// <param name="dsMode">Either DataSetMode.Main or DataSetMode.Search.</param>
     /// <returns>Returns the UD Dataset from the other Business Object.</returns>
     public override DataSet GetCurrentSearchDataSet(SearchDataSetMode dsMode) {
@@ -206,7 +206,7 @@ namespace Erp.Adapters {
       return new DataSet();
     }
 
-    /// <summary>Gets the current DataSet for for either Main or Search mode. This is used for processing Method Directives.</summary>
+    /// <summary>Gets the current DataSet for either Main or Search mode. This is used for processing Method Directives.</summary>
     /// <param name="dsMode">Either DataSetMode.Main or DataSetMode.Search.</param>
     /// <returns>Returns the UD Dataset from the other Business Object.</returns>
     public override DataSet GetCurrentDataSet(DataSetMode dsMode) {
@@ -242,8 +242,7 @@ protected override void Dispose(bool disposing) {
 
   protected override DataSet OnGetList(string whereClause, SearchOptions opts, out bool MorePages) {
     MorePages = false;
-    // MorePages is already set above because an out parameter must be assigned before the call;
-    // the service call then overwrites it with its own value.
+    // The service call overwrites MorePages with its own value.
     return customerBO.GetList(whereClause, opts.PageSize, opts.AbsolutePage, out MorePages);
   }
 
